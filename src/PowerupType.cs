@@ -1,0 +1,7 @@
+[System.SerializableAttribute]
+public enum PowerupType {
+	None,
+	Attack,
+	Defend,
+	Boost
+}
