@@ -184,15 +184,15 @@ public class Bullet : MonoBehaviour {
 			float currentDist = 0;
 			float prevDist = 0;
 
-			// Bubble sort that leaves the farthest car first and the nearest last, since it swaps
-			// when the earlier car is closer.
+			// Bubble sort that leaves the nearest car first and the farthest last, since it swaps
+			// when the earlier car is farther.
 			for(int i=len-1;i>=0;i--)
 			{
 				for(int j=1;j<=i;j++)
 				{
 					currentDist = (carArray[j-1].transform.position-transform.position).sqrMagnitude;
 					prevDist = (carArray[j].transform.position-transform.position).sqrMagnitude;
-					if(currentDist < prevDist)
+					if(currentDist > prevDist)
 					{
 						 temp=carArray[j-1];
 						 carArray[j-1]=carArray[j];
