@@ -46,6 +46,7 @@ public class PrefsManager : MonoBehaviour
 		
 		loaded = true;
 		ReadPreferences();
+		if (firstTime) Save();
 	}
 	
 	public void ReadPreferences()

@@ -106,6 +106,7 @@ public class EngineTests : WorldTest
 			Assert.True(prefs.firstTime);
 			Assert.Equal(Rating.Unlocked, GameManager.race1QualifierRating);
 			Assert.Equal(Rating.Locked, GameManager.race2QualifierRating);
+			Assert.Contains("race1QualifierRating=1", System.Uri.UnescapeDataString(File.ReadAllText(Host.prefsPath)));
 
 			GameManager.race2QualifierRating = Rating.Silver;
 			prefs.Save();

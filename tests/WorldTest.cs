@@ -1,4 +1,7 @@
 using System;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -27,6 +30,25 @@ public abstract class WorldTest : IDisposable
 	{
 		Host.AddScene("test", build);
 		Host.Load("test");
+	}
+
+	// The player's scenes, from the given one.
+	protected static void Play(object scene)
+	{
+		Scenes.Register();
+		Host.Load(scene);
+	}
+
+	protected static bool Shows(string text) => Host.Screen().Any(l => l.Contains(text));
+
+	// Clicks the middle of the nth drawn control whose text is text.
+	protected static void ClickOn(string text, int nth = 0)
+	{
+		var line = Host.Screen().Where(l => l.Contains("\"" + text + "\"")).Skip(nth).FirstOrDefault();
+		Assert.True(line != null, "no control \"" + text + "\" on screen:\n" + string.Join("\n", Host.Screen()));
+		var n = Regex.Match(line, @"x:(-?[\d.]+), y:(-?[\d.]+), width:([\d.]+), height:([\d.]+)").Groups;
+		float F(int i) => float.Parse(n[i].Value, CultureInfo.InvariantCulture);
+		Host.Click(F(1) + F(3) / 2, F(2) + F(4) / 2);
 	}
 
 	protected static AudioClip Clip(string name, float length) => new AudioClip { name = name, length = length };

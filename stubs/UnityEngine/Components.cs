@@ -130,7 +130,7 @@ namespace UnityEngine
 		// Like the engine, the first read of mesh gives this filter its own copy.
 		public Mesh mesh
 		{
-			get { if (!own && sharedMesh != null) { sharedMesh = sharedMesh.Copy(); own = true; } return sharedMesh; }
+			get { if (!own) { sharedMesh = sharedMesh != null ? sharedMesh.Copy() : new Mesh(); own = true; } return sharedMesh; }
 			set { sharedMesh = value; own = true; }
 		}
 		internal override void CopyFrom(Component source, Func<object, object> map) => sharedMesh = ((MeshFilter)source).sharedMesh;

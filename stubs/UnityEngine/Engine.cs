@@ -70,7 +70,7 @@ namespace UnityEngine
 
 	public static class SystemInfo
 	{
-		public static bool supportsImageEffects => false;
+		public static bool supportsImageEffects => true;
 	}
 
 	// Kept in a file whose path the host sets, so a saved game outlives the program.

@@ -30,9 +30,11 @@ namespace UnityEngine
 		public static void AddScene(string name, Action build) => scenes.Add((name, build));
 		public static void AddResource(string name, Object asset) => resources[name] = asset;
 
-		// An asset (prefab) never comes alive and no Find sees it; Instantiate makes live copies.
-		public static GameObject MakeAsset(GameObject go)
+		// An asset (prefab): it and what is parented under it never come alive and no Find sees
+		// them; Instantiate makes live copies.
+		public static GameObject Asset(string name)
 		{
+			var go = new GameObject(name);
 			go.assetRoot = true;
 			return go;
 		}

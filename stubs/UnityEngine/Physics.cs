@@ -151,8 +151,9 @@ namespace UnityEngine
 				if (t2 < tMax) tMax = t2;
 				if (tMin > tMax) return false;
 			}
+			if (axis < 0) return false; // a ray from inside the box doesn't hit it
 			var n = Vector3.zero;
-			if (axis >= 0) n[axis] = sign; else n = -d;
+			n[axis] = sign;
 			hit = new RaycastHit { point = origin + dir * tMin, distance = tMin, normal = (transform.rotation * n).normalized, collider = this };
 			return true;
 		}
@@ -170,10 +171,10 @@ namespace UnityEngine
 			hit = default;
 			Vector3 c = transform.TransformPoint(center), m = origin - c;
 			float r = WorldRadius, b = Vector3.Dot(m, dir), q = m.sqrMagnitude - r * r;
-			if (q > 0 && b > 0) return false;
+			if (q <= 0 || b > 0) return false; // from inside, or pointing away
 			float disc = b * b - q;
 			if (disc < 0) return false;
-			float t = Math.Max(0, -b - (float)Math.Sqrt(disc));
+			float t = -b - (float)Math.Sqrt(disc);
 			if (t > maxDistance) return false;
 			var p = origin + dir * t;
 			hit = new RaycastHit { point = p, distance = t, normal = (p - c).normalized, collider = this };

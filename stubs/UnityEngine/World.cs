@@ -213,23 +213,32 @@ namespace UnityEngine
 			frame = 0;
 		}
 
+		// Start comes before a behaviour's first update, also for those that other Starts made.
+		static void StartPending()
+		{
+			List<MonoBehaviour> pending;
+			while ((pending = Behaviours().Where(b => !b.started && b.enabled).ToList()).Count > 0)
+				foreach (var b in pending)
+				{
+					b.started = true;
+					Call(b, "Start");
+				}
+		}
+
 		// One frame: Start, FixedUpdate, physics, fixed-update coroutines, Update, coroutines,
 		// LateUpdate, OnGUI, destroys, then a pending level load.
 		internal static void Step()
 		{
 			frame++;
 			Time.Advance();
-			foreach (var b in Behaviours().Where(b => !b.started && b.enabled).ToList())
-			{
-				b.started = true;
-				Call(b, "Start");
-			}
+			StartPending();
 			if (Time.deltaTime > 0)
 			{
-				foreach (var b in Behaviours().Where(b => b.enabled).ToList()) Call(b, "FixedUpdate");
+				foreach (var b in Behaviours().Where(b => b.enabled && b.started).ToList()) Call(b, "FixedUpdate");
 				Physics.Step(Time.deltaTime);
 				RunCoroutines(true);
 			}
+			StartPending();
 			foreach (var b in Behaviours().Where(b => b.enabled && b.started).ToList()) Call(b, "Update");
 			RunCoroutines(false);
 			foreach (var b in Behaviours().Where(b => b.enabled && b.started).ToList()) Call(b, "LateUpdate");
