@@ -318,7 +318,7 @@ public static class Scenes
 		Add<BoostStrip>(strip);
 
 		// The camera.
-		var camera = Obj("Main Camera");
+		var camera = Obj("Main Camera", layer: IgnoreRaycast);
 		camera.tag = "MainCamera";
 		camera.transform.position = OnGround(terrain, Course(0) + new Vector3(0, 0, -5), 2);
 		Add<Camera>(camera);

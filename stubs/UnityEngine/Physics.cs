@@ -116,6 +116,7 @@ namespace UnityEngine
 			get { for (var t = transform; t != null; t = t.parent) { var r = t.GetComponent<Rigidbody>(); if (r) return r; } return null; }
 		}
 		public abstract Bounds bounds { get; }
+		internal virtual Vector3 ClosestPoint(Vector3 p) => Vector3.Max(bounds.min, Vector3.Min(bounds.max, p));
 		internal abstract bool Raycast(Vector3 origin, Vector3 dir, float maxDistance, out RaycastHit hit);
 		internal override void CopyFrom(Component source, Func<object, object> map) { enabled = ((Collider)source).enabled; isTrigger = ((Collider)source).isTrigger; }
 	}
@@ -123,7 +124,14 @@ namespace UnityEngine
 	public class BoxCollider : Collider
 	{
 		public Vector3 center, size = Vector3.one;
-		Vector3 Half => Vector3.Scale(size, transform.lossyScale) * 0.5f;
+		internal Vector3 Half => Vector3.Scale(size, transform.lossyScale) * 0.5f;
+		internal Vector3 Center => transform.TransformPoint(center);
+		internal override Vector3 ClosestPoint(Vector3 p)
+		{
+			var r = transform.rotation;
+			Vector3 local = Quaternion.Inverse(r) * (p - Center), h = Half;
+			return Center + r * Vector3.Max(-h, Vector3.Min(h, local));
+		}
 		public override Bounds bounds
 		{
 			get
@@ -164,7 +172,13 @@ namespace UnityEngine
 	{
 		public Vector3 center;
 		public float radius = 0.5f;
-		float WorldRadius { get { var s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); } }
+		internal Vector3 Center => transform.TransformPoint(center);
+		internal override Vector3 ClosestPoint(Vector3 p)
+		{
+			var d = p - Center;
+			return d.magnitude <= WorldRadius ? p : Center + d.normalized * WorldRadius;
+		}
+		internal float WorldRadius { get { var s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); } }
 		public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.one * WorldRadius * 2);
 		internal override bool Raycast(Vector3 origin, Vector3 dir, float maxDistance, out RaycastHit hit)
 		{
@@ -250,9 +264,31 @@ namespace UnityEngine
 
 		public static Collider[] OverlapSphere(Vector3 position, float radius) => OverlapSphere(position, radius, AllLayers);
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) =>
-			Colliders(layerMask).Where(c => !(c is TerrainCollider) && Closest(c.bounds, position).sqrMagnitude <= radius * radius).ToArray();
+			Colliders(layerMask).Where(c => !(c is TerrainCollider) && (c.ClosestPoint(position) - position).sqrMagnitude <= radius * radius).ToArray();
 
-		static Vector3 Closest(Bounds b, Vector3 p) => Vector3.Max(b.min, Vector3.Min(b.max, p)) - p;
+		// Spheres against the other's closest point; boxes by separating axes.
+		static bool Intersect(Collider a, Collider b)
+		{
+			if (a is SphereCollider s) return (b.ClosestPoint(s.Center) - s.Center).sqrMagnitude <= s.WorldRadius * s.WorldRadius;
+			if (b is SphereCollider) return Intersect(b, a);
+			if (!(a is BoxCollider x) || !(b is BoxCollider y)) return true;
+			Vector3[] ax = Axes(x), bx = Axes(y);
+			var t = y.Center - x.Center;
+			var axes = ax.Concat(bx).Concat(ax.SelectMany(u => bx.Select(v => Vector3.Cross(u, v))));
+			foreach (var l in axes)
+			{
+				if (l.sqrMagnitude < 1e-8f) continue;
+				float ra = ax.Sum(u => Math.Abs(Vector3.Dot(u, l))), rb = bx.Sum(v => Math.Abs(Vector3.Dot(v, l)));
+				if (Math.Abs(Vector3.Dot(t, l)) > ra + rb) return false;
+			}
+			return true;
+		}
+
+		static Vector3[] Axes(BoxCollider b)
+		{
+			var r = b.transform.rotation; var h = b.Half;
+			return new[] { r * new Vector3(h.x, 0, 0), r * new Vector3(0, h.y, 0), r * new Vector3(0, 0, h.z) };
+		}
 
 		static bool Overlap(Bounds a, Bounds b) =>
 			a.min.x <= b.max.x && a.max.x >= b.min.x && a.min.y <= b.max.y && a.max.y >= b.min.y && a.min.z <= b.max.z && a.max.z >= b.min.z;
@@ -279,7 +315,7 @@ namespace UnityEngine
 				{
 					if (a == b || !(a.isTrigger || b.isTrigger) || b.attachedRigidbody == ra) continue;
 					if (b.attachedRigidbody != null && b.GetHashCode() < a.GetHashCode() && now.Contains((b, a))) continue;
-					if (Overlap(ba, b.bounds)) now.Add((a, b));
+					if (Overlap(ba, b.bounds) && Intersect(a, b)) now.Add((a, b));
 				}
 			}
 			foreach (var pair in now.Where(p => !touching.Contains(p) && !touching.Contains((p.Item2, p.Item1))).ToList())
