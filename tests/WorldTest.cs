@@ -21,6 +21,7 @@ public abstract class WorldTest : IDisposable
 		GameManager.characterChoice = CharacterType.Pucca;
 		SoundFX.on = true;
 		CookieManager.loaded = false;
+		Localization.loaded = false;
 	}
 
 	public virtual void Dispose() => Host.Clear();

@@ -69,6 +69,16 @@ namespace UnityEngine
 			color = Color.white;
 		}
 
+		internal static void Reset()
+		{
+			focused = nextName = null;
+			selectAll = false;
+			screen = new List<string>();
+			click = null;
+			typed = "";
+			skin = null;
+		}
+
 		internal static void EndFrame()
 		{
 			screen = drawn.ToList();

@@ -113,6 +113,7 @@ namespace UnityEngine
 			Physics.Reset();
 			Time.Reset();
 			Input.Reset();
+			GUI.Reset();
 			PlayerPrefs.Reload();
 			scenes.Clear();
 			resources.Clear();
