@@ -24,6 +24,7 @@ public static class Scenes
 	static AudioClip Clip(string name, float length) => new AudioClip { name = name, length = length };
 	static Material Mat(string name) => new Material((Shader)null) { name = name };
 	static GUISkin Skin(string name, params string[] styles) => new GUISkin { name = name, customStyles = Array.ConvertAll(styles, s => new GUIStyle(s)) };
+	static AudioCrumb Crumb(string name, float length) => new AudioCrumb { clip = Clip(name, length) };
 	static AnimationClip Anim(string name, float length) => new AnimationClip { name = name, length = length };
 
 	static GameObject Obj(string name, Transform parent = null, float x = 0, float y = 0, float z = 0, int layer = 0)
@@ -212,7 +213,7 @@ public static class Scenes
 		var fire = Add<Fireball>(fireball);
 		fire.bulletPrefab = shot;
 		fire.flashPrefab = Effect("Muzzle Flash", 0.5f).transform;
-		fire.crumb = new AudioCrumb { clip = Clip("Fire", 0.4f) };
+		fire.crumb = Crumb("Fire", 0.4f);
 		fire.clip = Clip("Fireball", 1);
 		ai.fireballPrefab = fire;
 		var boost = Host.Asset("Boost");
@@ -225,8 +226,8 @@ public static class Scenes
 		ai.shieldPrefab = shield;
 
 		var character = Add<Character>(kart);
-		character.punchCrumb = new AudioCrumb { clip = Clip("Punch", 0.3f) };
-		character.thwackCrumb = new AudioCrumb { clip = Clip("Thwack", 0.3f) };
+		character.punchCrumb = Crumb("Punch", 0.3f);
+		character.thwackCrumb = Crumb("Thwack", 0.3f);
 		var puff = Effect("Punch Burst", 0.5f);
 		Add<Rigidbody>(puff).useGravity = false;
 		character.punchBurst = puff.rigidbody;
@@ -386,7 +387,7 @@ public static class Scenes
 		raceManager.healthMiddleGraphic = middle;
 		raceManager.healthCapGraphic = cap;
 		raceManager.healthIndicatorIcon = face;
-		raceManager.raceFinishedCrumb = new AudioCrumb { clip = Clip("Race Finished", 2) };
+		raceManager.raceFinishedCrumb = Crumb("Race Finished", 2);
 		var countdown = Host.Asset("Countdown");
 		Text(countdown, 0.5f, 0.5f, "3 2 1 Go!");
 		Add<AudioSource>(countdown).clip = Clip("Countdown", 3);
@@ -414,14 +415,14 @@ public static class Scenes
 		titles.skin = Skin("Menu Skin", "mute");
 		foreach (var field in typeof(TitlesManager).GetFields())
 			if (field.FieldType == typeof(Texture)) field.SetValue(titles, Tex(field.Name));
-		titles.crumbOnActivate = new AudioCrumb { clip = Clip("Menu Open", 0.4f) };
-		titles.crumbOnDeactivate = new AudioCrumb { clip = Clip("Menu Close", 0.4f) };
-		titles.crumbOnActivated = new AudioCrumb { clip = Clip("Menu Opened", 0.2f) };
+		titles.crumbOnActivate = Crumb("Menu Open", 0.4f);
+		titles.crumbOnDeactivate = Crumb("Menu Close", 0.4f);
+		titles.crumbOnActivated = Crumb("Menu Opened", 0.2f);
 		var submit = Add<SubmitScoreManager>(managers);
 		submit.skin = Skin("Submit Skin");
-		submit.crumbOnActivate = new AudioCrumb { clip = Clip("Menu Open", 0.4f) };
-		submit.crumbOnDeactivate = new AudioCrumb { clip = Clip("Menu Close", 0.4f) };
-		submit.crumbOnActivated = new AudioCrumb { clip = Clip("Menu Opened", 0.2f) };
+		submit.crumbOnActivate = Crumb("Menu Open", 0.4f);
+		submit.crumbOnDeactivate = Crumb("Menu Close", 0.4f);
+		submit.crumbOnActivated = Crumb("Menu Opened", 0.2f);
 		var environment = Add<EnvironmentManager>(managers);
 		environment.rockParticleEffect = Emitter(Obj("Rock Dust", managers.transform));
 		environment.roadParticleEffect = Emitter(Obj("Road Dust", managers.transform));

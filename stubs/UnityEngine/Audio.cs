@@ -19,7 +19,7 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1, maxVolume = 1, minVolume, pitch = 1, rolloffFactor = 1;
+		public float volume = 1, maxVolume = 1, pitch = 1, rolloffFactor = 1;
 		public bool loop, playOnAwake = true;
 		bool playing;
 		float started;
@@ -36,20 +36,20 @@ namespace UnityEngine
 		{
 			base.CopyFrom(source, map);
 			var s = (AudioSource)source;
-			clip = s.clip; volume = s.volume; maxVolume = s.maxVolume; minVolume = s.minVolume; pitch = s.pitch; rolloffFactor = s.rolloffFactor; loop = s.loop; playOnAwake = s.playOnAwake;
+			clip = s.clip; volume = s.volume; maxVolume = s.maxVolume; pitch = s.pitch; rolloffFactor = s.rolloffFactor; loop = s.loop; playOnAwake = s.playOnAwake;
 		}
 	}
 
 	public struct Particle
 	{
 		public Vector3 position, velocity;
-		public float energy, startEnergy, size, rotation, angularVelocity;
+		public float energy, size;
 		public Color color;
 	}
 
 	public class ParticleEmitter : Component
 	{
-		public bool emit = true, enabled = true, useWorldSpace = true;
+		public bool emit = true, enabled = true;
 		public float minSize = 0.1f, maxSize = 0.1f, minEnergy = 1, maxEnergy = 1, minEmission = 10, maxEmission = 10;
 		public Vector3 worldVelocity, localVelocity, rndVelocity;
 		List<Particle> live = new List<Particle>();
@@ -57,7 +57,6 @@ namespace UnityEngine
 
 		public int particleCount => live.Count;
 		public Particle[] particles { get => live.ToArray(); set => live = value.ToList(); }
-		public void ClearParticles() => live.Clear();
 
 		public void Emit() => Emit((int)Math.Round(Random.Range(minEmission, maxEmission)));
 		public void Emit(int count)
@@ -70,7 +69,7 @@ namespace UnityEngine
 			}
 		}
 		public void Emit(Vector3 pos, Vector3 velocity, float size, float energy, Color color) =>
-			live.Add(new Particle { position = pos, velocity = velocity, size = size, energy = energy, startEnergy = energy, color = color });
+			live.Add(new Particle { position = pos, velocity = velocity, size = size, energy = energy, color = color });
 
 		// Each frame particles move, lose energy and go when it is spent; while emit is on, new ones come.
 		internal void Tick(float dt)
@@ -92,7 +91,7 @@ namespace UnityEngine
 		internal override void CopyFrom(Component source, Func<object, object> map)
 		{
 			var s = (ParticleEmitter)source;
-			emit = s.emit; enabled = s.enabled; useWorldSpace = s.useWorldSpace; minSize = s.minSize; maxSize = s.maxSize;
+			emit = s.emit; enabled = s.enabled; minSize = s.minSize; maxSize = s.maxSize;
 			minEnergy = s.minEnergy; maxEnergy = s.maxEnergy; minEmission = s.minEmission; maxEmission = s.maxEmission;
 			worldVelocity = s.worldVelocity; localVelocity = s.localVelocity; rndVelocity = s.rndVelocity;
 		}

@@ -14,10 +14,9 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60;
-		public Color backgroundColor = Color.black;
+		public Color backgroundColor;
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public RenderTexture targetTexture;
-		public float depth;
 		Vector3 lastPosition;
 		public Vector3 velocity { get; private set; }
 		public static Camera main => (Camera)World.Live(typeof(Camera)).FirstOrDefault(c => c.tag == "MainCamera" && ((Camera)c).enabled);
@@ -31,22 +30,20 @@ namespace UnityEngine
 		{
 			base.CopyFrom(source, map);
 			var s = (Camera)source;
-			fieldOfView = s.fieldOfView; backgroundColor = s.backgroundColor; clearFlags = s.clearFlags; targetTexture = s.targetTexture; depth = s.depth;
+			fieldOfView = s.fieldOfView; backgroundColor = s.backgroundColor; clearFlags = s.clearFlags; targetTexture = s.targetTexture;
 		}
 	}
 
 	public class Light : Behaviour
 	{
 		public Color color = Color.white;
-		public float intensity = 1;
-		internal override void CopyFrom(Component source, Func<object, object> map) { base.CopyFrom(source, map); color = ((Light)source).color; intensity = ((Light)source).intensity; }
+		internal override void CopyFrom(Component source, Func<object, object> map) { base.CopyFrom(source, map); color = ((Light)source).color; }
 	}
 
 	public static class RenderSettings
 	{
 		public static Color fogColor, ambientLight;
 		public static float fogDensity;
-		public static bool fog;
 		public static Material skybox;
 	}
 
@@ -68,8 +65,6 @@ namespace UnityEngine
 		static int Wrap(int v, int n) => ((v % n) + n) % n;
 		public Color GetPixel(int x, int y) => pixels[Wrap(y, height) * width + Wrap(x, width)];
 		public void SetPixel(int x, int y, Color c) => pixels[Wrap(y, height) * width + Wrap(x, width)] = c;
-		public Color[] GetPixels() => (Color[])pixels.Clone();
-		public void SetPixels(Color[] colors) => pixels = (Color[])colors.Clone();
 		public void Apply() { }
 	}
 

@@ -14,7 +14,6 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float time { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static int frameCount => World.frame;
 		internal static void Advance()
 		{
 			deltaTime = step * timeScale;

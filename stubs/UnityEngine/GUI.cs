@@ -29,7 +29,6 @@ namespace UnityEngine
 		public string name = "";
 		public GUIStyle() { }
 		public GUIStyle(string name) => this.name = name;
-		public static GUIStyle none => new GUIStyle("none");
 		public static implicit operator GUIStyle(string name) => GUI.skin != null ? GUI.skin.GetStyle(name) : new GUIStyle(name);
 	}
 
@@ -187,8 +186,7 @@ namespace UnityEngine
 		internal static void BeginLayout(Rect area, bool horizontal, bool absolute)
 		{
 			var r = absolute ? area : Next(area.width, area.height);
-			var origin = absolute ? new Vector2(top.origin.x + r.x, top.origin.y + r.y) : new Vector2(top.origin.x + r.x, top.origin.y + r.y);
-			Push(origin, r.width);
+			Push(new Vector2(top.origin.x + r.x, top.origin.y + r.y), r.width);
 			top.horizontal = horizontal;
 		}
 		internal static void EndLayout(bool advance)

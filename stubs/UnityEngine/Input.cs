@@ -38,10 +38,8 @@ namespace UnityEngine
 		internal static void EndFrame() { down.Clear(); mouseDown.Clear(); mouseDelta = Vector2.zero; }
 		internal static void Reset() { held.Clear(); EndFrame(); axes = null; }
 
-		public static Vector3 mousePosition => new Vector3(mouse.x, Screen.height - mouse.y, 0);
 		public static bool GetKey(string name) => held.Contains(name.ToLowerInvariant());
 		public static bool GetKeyDown(string name) => down.Contains(name.ToLowerInvariant());
-		public static bool anyKey => held.Count > 0;
 		public static bool anyKeyDown => down.Count > 0 || mouseDown.Count > 0;
 		public static bool GetMouseButtonDown(int button) => mouseDown.Contains(button);
 

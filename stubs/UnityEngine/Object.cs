@@ -174,7 +174,6 @@ namespace UnityEngine
 			return World.StartCoroutine(this, routine, methodName);
 		}
 		public void StopCoroutine(string methodName) => World.StopCoroutines(this, methodName);
-		public void StopAllCoroutines() => World.StopCoroutines(this, null);
 	}
 
 	public sealed class Transform : Component, IEnumerable
@@ -204,8 +203,6 @@ namespace UnityEngine
 			}
 		}
 		public Transform root => parentT == null ? this : parentT.root;
-		public int childCount => children.Count;
-		public Transform GetChild(int i) => children[i];
 		public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
 		public Matrix4x4 localToWorldMatrix
@@ -224,7 +221,6 @@ namespace UnityEngine
 		}
 		public Vector3 lossyScale => parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale);
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 		public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
 		public Vector3 up => rotation * Vector3.up;
 		public Vector3 right => rotation * Vector3.right;

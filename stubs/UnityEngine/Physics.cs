@@ -359,7 +359,6 @@ namespace UnityEngine
 	{
 		public Vector3 size = new Vector3(100, 10, 100);
 		float[,] heights = new float[2, 2];
-		public int heightmapResolution => heights.GetLength(0);
 		public Texture2D[] alphamapTextures = new Texture2D[0];
 		public Texture2D lightmap;
 		// heights[y, x] in 0..1 of size.y, as the engine lays them out.
