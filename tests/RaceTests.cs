@@ -52,8 +52,13 @@ public class RaceTests : WorldTest
 	public void TheDemoRaceRunsAndRestarts()
 	{
 		Play("Titles");
-		Host.Run(40);
-		Assert.True(Host.log.Count(l => l.Contains("loaded scene Titles")) >= 2);
+		bool restarted = false;
+		for (int i = 0; i < 6000 && !restarted; i++)
+		{
+			Host.Step();
+			restarted = Host.log.Count(l => l.Contains("loaded scene Titles")) >= 2;
+		}
+		Assert.True(restarted);
 	}
 
 	[Fact]
