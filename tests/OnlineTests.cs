@@ -47,12 +47,14 @@ public class OnlineTests : WorldTest
 		base.Dispose();
 	}
 
-	static void StepUntil(Func<bool> done, float seconds = 10)
+	// Runs frames until done, for at most ten seconds of real time: answers come over the network.
+	static void StepUntil(Func<bool> done)
 	{
-		for (int i = 0; i < seconds / Time.step && !done(); i++)
+		var clock = Stopwatch.StartNew();
+		while (!done() && clock.Elapsed.TotalSeconds < 10)
 		{
 			Host.Step();
-			Thread.Sleep(1);
+			Thread.Sleep(2);
 		}
 		Assert.True(done());
 	}
