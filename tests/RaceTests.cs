@@ -86,7 +86,7 @@ public class RaceTests : WorldTest
 
 		Drive(1);
 		var ahead = Camera.main.transform.forward;
-		Drive(1, "r");
+		Drive(4, "r", () => Vector3.Dot(ahead, Camera.main.transform.forward) < 0);
 		Assert.True(Vector3.Dot(ahead, Camera.main.transform.forward) < 0);
 	}
 

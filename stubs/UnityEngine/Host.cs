@@ -106,9 +106,10 @@ namespace UnityEngine
 			return lines;
 		}
 
-		// For tests: an empty world, time at zero, no keys held and no scenes.
+		// For tests: an empty world, time at zero, no keys held, no scenes, and the same random numbers each time.
 		public static void Clear()
 		{
+			Random.Seed(1);
 			World.DestroyAll();
 			Physics.Reset();
 			Time.Reset();
