@@ -269,13 +269,6 @@ namespace UnityEngine
 	{
 		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
-			if (!(original is GameObject) && !(original is Component))
-			{
-				var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-				CopyFields(original, copy, x => x, true);
-				copy.name = original.name + "(Clone)";
-				return copy;
-			}
 			var srcRoot = original as GameObject ?? ((Component)original).gameObject;
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			bool wasBuilding = World.building;
@@ -305,7 +298,7 @@ namespace UnityEngine
 				{
 					var dc = (Component)pair.Value;
 					dc.CopyFrom(sc, remap);
-					if (!(sc is Transform)) CopyFields(sc, dc, remap, false);
+					if (!(sc is Transform)) CopyFields(sc, dc, remap);
 				}
 			foreach (var pair in map.ToList())
 				if (pair.Key is Transform st) ((Transform)pair.Value).CopyFrom(st, remap);
@@ -319,12 +312,12 @@ namespace UnityEngine
 
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-		// Game classes copy their public fields; engine classes below Component copy all of theirs.
-		static void CopyFields(object src, object dst, Func<object, object> remap, bool engine)
+		// Public fields are copied; engine components copy their own state in CopyFrom.
+		static void CopyFields(object src, object dst, Func<object, object> remap)
 		{
 			for (var t = src.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
 				foreach (var f in t.GetFields(Fields | BindingFlags.DeclaredOnly))
-					if ((f.IsPublic || engine) && !f.IsInitOnly && !f.IsLiteral)
+					if (f.IsPublic && !f.IsInitOnly && !f.IsLiteral)
 						f.SetValue(dst, CopyValue(f.GetValue(src), remap, 0));
 		}
 
