@@ -191,6 +191,8 @@ public class PlayerTests : WorldTest
 	{
 		Play("Workshop");
 		Host.Run(0.5f);
+		// No localization host is up here, so LocalizationTest may lack its "score" format: the game's own error.
+		Assert.DoesNotContain(Host.log, l => l.Contains("Exception") && !l.Contains("LocalizationTest.OnGUI"));
 		var selector = Object.FindObjectOfType(typeof(Selector));
 		ClickOn("Garu");
 		Host.Run(0.1f);

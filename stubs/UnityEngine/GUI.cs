@@ -46,7 +46,10 @@ namespace UnityEngine
 		public static Matrix4x4 matrix = Matrix4x4.identity;
 		public static bool enabled = true;
 		public static Color color = Color.white;
-		public static GUISkin skin;
+		// Each script's OnGUI starts with the built-in skin, as does setting it to null.
+		static GUISkin current;
+		static readonly GUISkin builtin = new GUISkin { name = "Default" };
+		public static GUISkin skin { get => current ?? builtin; set => current = value; }
 
 		struct Frame { public Vector2 origin; public Vector2 cursor; public float width; public bool horizontal; }
 		static readonly Stack<Frame> frames = new Stack<Frame>();

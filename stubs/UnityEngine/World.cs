@@ -246,7 +246,7 @@ namespace UnityEngine
 			foreach (Animation a in Live(typeof(Animation)).ToList()) a.Tick(Time.deltaTime);
 			foreach (Camera c in Live(typeof(Camera)).ToList()) c.Track();
 			GUI.BeginFrame();
-			foreach (var b in Behaviours().Where(b => b.enabled).ToList()) Call(b, "OnGUI");
+			foreach (var b in Behaviours().Where(b => b.enabled).ToList()) { GUI.skin = null; Call(b, "OnGUI"); }
 			GUI.EndFrame();
 			Input.EndFrame();
 			foreach (var d in doomed.Where(d => d.time <= Time.time + 1e-5f).ToList())
