@@ -276,12 +276,12 @@ public class RaceManager : MonoBehaviour
 		{
 			//Make indicator
 			GUITexture indicator = (GUITexture)GameObject.Instantiate(indicatorPrefab);
-			indicator.transform.position = new Vector3(1.0f, 0.0f, 0.0f);
+			indicator.transform.position = new Vector3(0.5f, 0.0f, 0.0f);
 			c.indicator = indicator;
 			
 			Rect indicatorRect = indicator.pixelInset;
 			// Maps lapPosition / raceLength (0 to 1) onto indicatorPositionRange, here -135 to 120
-			// px. raceLength must be set by Start before this runs.
+			// px about the screen's centre. raceLength must be set by Start before this runs.
 			indicatorRect.x = Mathf.Lerp(indicatorPositionRange.min, indicatorPositionRange.max, c.lapPosition / raceLength);
 			indicator.guiTexture.pixelInset = indicatorRect;
 			

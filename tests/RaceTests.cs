@@ -46,6 +46,15 @@ public class RaceTests : WorldTest
 		car.rigidbody.velocity = Vector3.zero;
 	}
 
+	// Each kart's position indicator lies wholly on the screen.
+	static void IndicatorsOnScreen()
+	{
+		var lines = Host.Screen().Where(l => l.StartsWith("GUITexture [") && l.Contains(" Indicator]")).ToList();
+		Assert.Equal(4, lines.Count);
+		foreach (var r in lines.Select(RectOf))
+			Assert.True(r.x >= 0 && r.y >= 0 && r.xMax <= Host.screenWidth && r.yMax <= Host.screenHeight, r.ToString());
+	}
+
 	Waypoint Waypoint(int i) => GameObject.Find("Waypoint " + i).GetComponent<Waypoint>();
 
 	[Fact]
@@ -70,6 +79,7 @@ public class RaceTests : WorldTest
 		Host.Run(0.6f);
 		Assert.True(race.running);
 		Assert.All(race.cars, c => Assert.False(c.inputLocked));
+		IndicatorsOnScreen();
 		var start = player.transform.position;
 		Drive(10, until: () => Vector3.Distance(start, player.transform.position) > 20);
 		Assert.True(Vector3.Distance(start, player.transform.position) > 20);
@@ -88,6 +98,10 @@ public class RaceTests : WorldTest
 		var ahead = Camera.main.transform.forward;
 		Drive(4, "r", () => Vector3.Dot(ahead, Camera.main.transform.forward) < 0);
 		Assert.True(Vector3.Dot(ahead, Camera.main.transform.forward) < 0);
+		Drive(90, until: () => player.lapPosition > race.raceLength / 2);
+		Assert.True(player.lapPosition > race.raceLength / 2);
+		Host.Run(0.5f);
+		IndicatorsOnScreen();
 	}
 
 	[Fact]

@@ -47,9 +47,16 @@ public abstract class WorldTest : IDisposable
 	{
 		var line = Host.Screen().Where(l => l.Contains("\"" + text + "\"")).Skip(nth).FirstOrDefault();
 		Assert.True(line != null, "no control \"" + text + "\" on screen:\n" + string.Join("\n", Host.Screen()));
+		var r = RectOf(line);
+		Host.Click(r.x + r.width / 2, r.y + r.height / 2);
+	}
+
+	// The screen rect of a line of Host.Screen().
+	protected static Rect RectOf(string line)
+	{
 		var n = Regex.Match(line, @"x:(-?[\d.]+), y:(-?[\d.]+), width:([\d.]+), height:([\d.]+)").Groups;
 		float F(int i) => float.Parse(n[i].Value, CultureInfo.InvariantCulture);
-		Host.Click(F(1) + F(3) / 2, F(2) + F(4) / 2);
+		return new Rect(F(1), F(2), F(3), F(4));
 	}
 
 	protected static AudioClip Clip(string name, float length) => new AudioClip { name = name, length = length };
