@@ -185,21 +185,33 @@ public class RaceTests : WorldTest
 	}
 
 	[Fact]
-	public void TheKillZoneSendsTheCrowdToCarryTheKartBack()
+	public void TheKillZoneSendsTheCrowdToCarryTheKartBackOntoItsWheels()
 	{
-		Start("Terrain 001");
+		Start("Terrain 001", RaceType.Race1, true);
 		Drive(2);
 		var next = player.myCarAI.nextRealWaypoint;
 		var kill = GameObject.Find("Kill Zone").transform;
+		Host.Press("up"); // held throughout, so the kart lands under throttle
 		Place(player, kill.position, Vector3.forward);
 		Host.Run(0.2f);
 		Assert.True(player.myCarAI.respawning);
 		Assert.NotNull(Object.FindObjectOfType(typeof(HappyPeople)));
-		Host.Run(6);
+		for (int i = 0; i < 500 && !player.rigidbody.isKinematic; i++) Host.Step();
+		for (int i = 0; i < 500 && player.rigidbody.isKinematic; i++) Host.Step();
+		Host.Step();
 		Assert.False(player.myCarAI.respawning);
 		Assert.True(Vector3.Distance(player.transform.position, kill.position) > 15);
 		var toNext = next.transform.position - player.transform.position;
 		Assert.True(Vector3.Angle(Vector3.Scale(player.transform.forward, new Vector3(1, 0, 1)), Vector3.Scale(toNext, new Vector3(1, 0, 1))) < 30);
+		float nearest = toNext.magnitude;
+		for (float t = 0; t < 5; t += Time.step)
+		{
+			Host.Step();
+			Assert.True(player.transform.up.y > 0.5f, "tipped over " + t + " s after landing: up " + player.transform.up);
+			nearest = Mathf.Min(nearest, Vector3.Distance(next.transform.position, player.transform.position));
+		}
+		Host.Release("up");
+		Assert.True(nearest < toNext.magnitude - 5, "from " + toNext.magnitude + " only to " + nearest);
 	}
 
 	[Fact]

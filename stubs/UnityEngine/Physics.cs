@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's physics, plain: rigid bodies integrated each step, box and sphere
 // colliders and the terrain's height field for ray casts and overlaps, trigger enter and exit, and
-// bodies kept above the terrain.
+// bodies kept above the terrain by rigid contacts where their colliders touch it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -81,7 +81,7 @@ namespace UnityEngine
 		}
 		public Vector3 GetPointVelocity(Vector3 worldPoint) => velocity + Vector3.Cross(angularVelocity, worldPoint - WorldCenter);
 
-		internal void Integrate(float dt)
+		internal void Accelerate(float dt)
 		{
 			if (isKinematic) { force = torque = Vector3.zero; return; }
 			velocity += (force / mass + (useGravity ? Physics.gravity : Vector3.zero)) * dt;
@@ -89,6 +89,11 @@ namespace UnityEngine
 			angularVelocity += torque / Inertia * dt;
 			angularVelocity *= Math.Max(0, 1 - angularDrag * dt);
 			force = torque = Vector3.zero;
+		}
+
+		internal void Move(float dt)
+		{
+			if (isKinematic) return;
 			var center = WorldCenter;
 			float angle = angularVelocity.magnitude * dt * Mathf.Rad2Deg;
 			if (angle > 1e-6f)
@@ -98,6 +103,30 @@ namespace UnityEngine
 				transform.position += center - WorldCenter;
 			}
 			transform.position += velocity * dt;
+		}
+
+		// A rigid contact at a touching point: the impulse that stops the point moving into the
+		// surface, and friction (0.6, the engine's default material) against its sliding; both
+		// also turn the body.
+		internal void Stop(Vector3 point, Vector3 normal)
+		{
+			var r = point - WorldCenter;
+			float into = Vector3.Dot(GetPointVelocity(point), normal);
+			if (into >= 0) return;
+			float impulse = Push(r, normal, -into, float.MaxValue);
+			var slide = GetPointVelocity(point) - normal * Vector3.Dot(GetPointVelocity(point), normal);
+			if (slide.sqrMagnitude > 1e-8f) Push(r, -slide.normalized, slide.magnitude, 0.6f * impulse);
+		}
+
+		// The impulse along dir at r from the centre of mass that changes the point's speed along
+		// dir by speed, at most max.
+		float Push(Vector3 r, Vector3 dir, float speed, float max)
+		{
+			var turn = Vector3.Cross(r, dir) / Inertia;
+			float impulse = Math.Min(max, speed / (1 / mass + Vector3.Dot(Vector3.Cross(turn, r), dir)));
+			velocity += dir * (impulse / mass);
+			angularVelocity += turn * impulse;
+			return impulse;
 		}
 
 		internal override void CopyFrom(Component source, Func<object, object> map)
@@ -301,8 +330,11 @@ namespace UnityEngine
 			var terrain = Terrain.activeTerrain;
 			foreach (var body in bodies)
 			{
-				body.Integrate(dt);
-				if (terrain != null && !body.isKinematic) KeepAbove(body, terrain);
+				body.Accelerate(dt);
+				bool onTerrain = terrain != null && !body.isKinematic;
+				if (onTerrain) KeepAbove(body, terrain);
+				body.Move(dt);
+				if (onTerrain) KeepAbove(body, terrain);
 			}
 			var colliders = World.Live(typeof(Collider)).Cast<Collider>().Where(c => c.enabled && !(c is TerrainCollider)).ToList();
 			var now = new HashSet<(Collider, Collider)>();
@@ -334,24 +366,36 @@ namespace UnityEngine
 			if (pair.b && pair.a) World.Send(pair.b.gameObject, message, pair.a, true, SendMessageOptions.DontRequireReceiver);
 		}
 
-		// The lowest point of the body's own solid colliders stays on the ground under it.
+		// The body's own solid collider stays on the ground: the body is lifted out by its deepest
+		// point under the ground, and each point on or under it takes a rigid contact there.
 		static void KeepAbove(Rigidbody body, Terrain terrain)
 		{
 			var solid = body.GetComponent<Collider>();
 			if (solid == null || solid.isTrigger || !terrain.Inside(body.transform.position)) return;
-			var b = solid.bounds;
-			float ground = terrain.SampleHeight(b.center) + terrain.transform.position.y;
-			float gap = b.min.y - ground;
-			if (gap < 0)
+			float Gap(Vector3 p) => p.y - terrain.SampleHeight(p) - terrain.transform.position.y;
+			var points = Points(solid);
+			float gap = points.Min(Gap);
+			if (gap < 0) body.transform.position += new Vector3(0, -gap, 0);
+			var touching = Points(solid).Where(p => Gap(p) < 1e-3f).ToList();
+			if (touching.Count > 0)
 			{
-				body.transform.position += new Vector3(0, -gap, 0);
-				var n = terrain.Normal(b.center);
-				float into = Vector3.Dot(body.velocity, n);
-				if (into < 0) body.velocity -= n * into;
+				for (int pass = 0; pass < 4; pass++)
+					foreach (var p in touching) body.Stop(p, terrain.Normal(p));
 				if (!body.grounded) World.Send(body.gameObject, "OnCollisionEnter", null, false, SendMessageOptions.DontRequireReceiver);
 				body.grounded = true;
 			}
 			else if (gap > 0.05f) body.grounded = false;
+		}
+
+		// A box's corners, a sphere's lowest point, else the bottom of the bounds.
+		static Vector3[] Points(Collider c)
+		{
+			if (c is BoxCollider box)
+				return Enumerable.Range(0, 8).Select(i => box.transform.TransformPoint(box.center + Vector3.Scale(box.size * 0.5f,
+					new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1)))).ToArray();
+			if (c is SphereCollider sphere) return new[] { sphere.Center - Vector3.up * sphere.WorldRadius };
+			var b = c.bounds;
+			return new[] { new Vector3(b.center.x, b.min.y, b.center.z) };
 		}
 	}
 
