@@ -29,7 +29,7 @@ namespace UnityEngine
 		public string name = "";
 		public GUIStyle() { }
 		public GUIStyle(string name) => this.name = name;
-		public static implicit operator GUIStyle(string name) => GUI.skin != null ? GUI.skin.GetStyle(name) : new GUIStyle(name);
+		public static implicit operator GUIStyle(string name) => GUI.skin.GetStyle(name);
 	}
 
 	public class GUISkin : Object
