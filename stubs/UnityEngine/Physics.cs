@@ -114,7 +114,8 @@ namespace UnityEngine
 			float into = Vector3.Dot(GetPointVelocity(point), normal);
 			if (into >= 0) return;
 			float impulse = Push(r, normal, -into, float.MaxValue);
-			var slide = GetPointVelocity(point) - normal * Vector3.Dot(GetPointVelocity(point), normal);
+			var moving = GetPointVelocity(point);
+			var slide = moving - normal * Vector3.Dot(moving, normal);
 			if (slide.sqrMagnitude > 1e-8f) Push(r, -slide.normalized, slide.magnitude, 0.6f * impulse);
 		}
 
@@ -375,8 +376,9 @@ namespace UnityEngine
 			float Gap(Vector3 p) => p.y - terrain.SampleHeight(p) - terrain.transform.position.y;
 			var points = Points(solid);
 			float gap = points.Min(Gap);
-			if (gap < 0) body.transform.position += new Vector3(0, -gap, 0);
-			var touching = Points(solid).Where(p => Gap(p) < 1e-3f).ToList();
+			var lift = new Vector3(0, Math.Max(0, -gap), 0);
+			body.transform.position += lift;
+			var touching = points.Select(p => p + lift).Where(p => Gap(p) < 1e-3f).ToList();
 			if (touching.Count > 0)
 			{
 				for (int pass = 0; pass < 4; pass++)
