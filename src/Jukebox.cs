@@ -25,22 +25,25 @@ public class Jukebox : MonoBehaviour {
 	private bool playLock = false;
 	private float to = 0;
 	private float length = 1;
+	private IEnumerator playing;
 	
 
 	public void Play(string name, bool loop, float fadeOutLength) {
 		// Only one PlayHelper may run; a new request cancels the pending fade or intro.
 		if(playLock) {
-			StopCoroutine("PlayHelper");
+			StopCoroutine(playing);
 		}
-		StartCoroutine(PlayHelper(name, loop, fadeOutLength));
+		playing = PlayHelper(name, loop, fadeOutLength);
+		StartCoroutine(playing);
 	}
 
 
 	public void Play(string name, bool loop) {
 		if(playLock) {
-			StopCoroutine("PlayHelper");
+			StopCoroutine(playing);
 		}
-		StartCoroutine(PlayHelper(name, loop, 0.5f));
+		playing = PlayHelper(name, loop, 0.5f);
+		StartCoroutine(playing);
 	}
 
 

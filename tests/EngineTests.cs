@@ -55,6 +55,15 @@ public class EngineTests : WorldTest
 		Assert.Equal("game main", jukebox.audio.clip.name);
 		Assert.Equal(1, jukebox.audio.volume);
 
+		// A new request cancels the pending fade, so the first song never starts.
+		jukebox.Play("Theme", true, 1);
+		Host.Run(0.3f);
+		int intros = Host.log.Count(l => l.Contains("sound theme intro"));
+		jukebox.Play("Game1", true, 0.2f);
+		Host.Run(1.5f);
+		Assert.Equal(intros, Host.log.Count(l => l.Contains("sound theme intro")));
+		Assert.Equal("game main", jukebox.audio.clip.name);
+
 		jukebox.Play("Nothing", true);
 		Host.Step();
 		Assert.Contains(Host.log, l => l.Contains("Warning: Couldn't find song \"Nothing\""));

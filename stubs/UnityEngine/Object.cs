@@ -174,6 +174,7 @@ namespace UnityEngine
 			return World.StartCoroutine(this, routine, methodName);
 		}
 		public void StopCoroutine(string methodName) => World.StopCoroutines(this, methodName);
+		public void StopCoroutine(IEnumerator routine) => World.StopCoroutines(this, null, routine);
 	}
 
 	public sealed class Transform : Component, IEnumerable

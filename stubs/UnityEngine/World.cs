@@ -112,24 +112,17 @@ namespace UnityEngine
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
 		{
-			var c = new Coroutine { owner = owner, name = name ?? IteratorName(routine) };
+			var c = new Coroutine { owner = owner, name = name };
 			c.stack.Push(routine);
 			coroutines.Add(c);
 			Advance(c);
 			return c;
 		}
 
-		// A compiler-made iterator is named <Method>d__N; StopCoroutine finds it by that method name.
-		static string IteratorName(IEnumerator e)
+		// A name stops only what was started by that name; a routine stops the coroutine running it.
+		internal static void StopCoroutines(MonoBehaviour owner, string name, IEnumerator routine = null)
 		{
-			var n = e.GetType().Name;
-			int end = n.IndexOf('>');
-			return n.StartsWith("<") && end > 0 ? n.Substring(1, end - 1) : n;
-		}
-
-		internal static void StopCoroutines(MonoBehaviour owner, string name)
-		{
-			foreach (var c in coroutines.Where(c => c.owner == (object)owner && (name == null || c.name == name)).ToList())
+			foreach (var c in coroutines.Where(c => c.owner == (object)owner && (routine == null ? c.name == name : c.stack.Contains(routine))).ToList())
 				c.done = true;
 		}
 
