@@ -100,6 +100,7 @@ public class CarAI : MonoBehaviour {
 			// Adds ten times the last frame's velocity change to anticipate where velocity is
 			// heading, so stalls register a frame or two earlier.
 			Vector3 velocityVector = myTransform.InverseTransformDirection (myRigidbody.velocity + (myRigidbody.velocity - lastVelocity) * 10.0f);
+			lastVelocity = myRigidbody.velocity;
 			Vector3 castPosition;
 			
 			//add we're too slow and aren't steered toward the waypoint, for a time, reverse until you can go forward again
@@ -380,6 +381,8 @@ public class CarAI : MonoBehaviour {
 					yield break;
 				}
 			}
+			// Reached only when the respawn could not run, so a later one can still start.
+			respawning = false;
 		}
 	}
 

@@ -173,6 +173,10 @@ public class RaceTests : WorldTest
 		Assert.Contains(Host.log, l => l.Contains("sound Thwack"));
 
 		Host.Run(0.5f);
+		// A respawn that can't run leaves the way open for the next.
+		rival.rigidbody.isKinematic = true;
+		rival.myCarAI.StartCoroutine(rival.myCarAI.Respawn());
+		rival.rigidbody.isKinematic = false;
 		Place(player, spot, Vector3.forward);
 		Place(rival, spot + Vector3.right * 1.5f, Vector3.forward);
 		Host.Run(0.1f);
