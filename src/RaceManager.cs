@@ -83,10 +83,10 @@ public class RaceManager : MonoBehaviour
 			{
 				timeText.text = Utility.GetTimeString(raceTime);
 				
-				// Large gaps ease toward the real bonus so the counter rolls up. Once within 10
-				// points it snaps, because int truncation of the lerp could stall short of the
-				// target.
-				if(Mathf.Abs(myCar.bonus - displayedBonus) > 10)
+				// Large gaps ease toward the real bonus so the counter rolls up. Once a frame's step
+				// would be under a point it snaps, because int truncation of the lerp would stall
+				// short of the target.
+				if(Mathf.Abs(myCar.bonus - displayedBonus) * Time.deltaTime * 5.0f > 1)
 					displayedBonus = (int)Mathf.Lerp(displayedBonus, myCar.bonus, Time.deltaTime * 5.0f);
 				else
 					displayedBonus = myCar.bonus;
@@ -873,11 +873,11 @@ public class RaceManager : MonoBehaviour
 		waypointList.Add(startWaypoint);
 	
 		// startWaypoint.next must exist. Each waypoint's totalDistance is the cumulative length up
-		// to the end of its own segment, and raceLength ends as the full start-to-end length.
+		// to the start of its own segment, and raceLength ends as the full start-to-end length.
 		float distanceBetweenWaypoints = Vector3.Distance(startWaypoint.transform.position, startWaypoint.next.transform.position);
 		startWaypoint.distanceToNext = distanceBetweenWaypoints;
-		raceLength += distanceBetweenWaypoints;
 		startWaypoint.totalDistance = raceLength;
+		raceLength += distanceBetweenWaypoints;
 		
 		Waypoint currentWaypoint2 = startWaypoint.next;
 		Waypoint previousWaypoint2 = startWaypoint;
@@ -899,8 +899,8 @@ public class RaceManager : MonoBehaviour
 
 			distanceBetweenWaypoints = Vector3.Distance(currentWaypoint2.transform.position, currentWaypoint2.next.transform.position);
 			currentWaypoint2.distanceToNext = distanceBetweenWaypoints;
-			raceLength += distanceBetweenWaypoints;
 			currentWaypoint2.totalDistance = raceLength;
+			raceLength += distanceBetweenWaypoints;
 			
 			previousWaypoint2 = currentWaypoint2;
 			currentWaypoint2 = currentWaypoint2.next;

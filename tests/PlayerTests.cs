@@ -36,7 +36,7 @@ public class PlayerTests : WorldTest
 		Assert.False(SoundFX.on);
 		Host.Run(5);
 		Assert.True(race.running);
-		Assert.True(race.cars.Max(c => c.lapPosition) > 30);
+		Assert.True(race.cars.Max(c => c.lapPosition) > 20);
 		Assert.DoesNotContain(Host.log, l => l.Contains("sound Fire") || l.Contains("sound Punch"));
 	}
 

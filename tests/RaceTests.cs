@@ -412,6 +412,11 @@ public class RaceTests : WorldTest
 		Place(player, Vector3.Lerp(from.transform.position, to.transform.position, 0.25f), Vector3.forward);
 		float segment = Vector3.Distance(from.transform.position, to.transform.position);
 		Assert.Equal(from.totalDistance + segment * 0.25f, race.GetLapPosition(player), 0.01f);
+		// Reaching the next waypoint counts the same from either segment.
+		Place(player, to.transform.position, Vector3.forward);
+		float arriving = race.GetLapPosition(player);
+		player.myCarAI.lastRealWaypoint = to;
+		Assert.Equal(arriving, race.GetLapPosition(player), 0.01f);
 	}
 
 	[Fact]
