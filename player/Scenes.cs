@@ -532,7 +532,6 @@ public static class Scenes
 		var lightning = Obj("Lightning");
 		lightning.transform.position = OnGround(terrain, Course(0.5f) + new Vector3(0, 0, 60), 40);
 		lightning.transform.rotation = Quaternion.Euler(60, 0, 0);
-		Add<Light>(lightning).color = new Color(0.8f, 0.8f, 1);
 		var storm = Add<LightningAndThunder>(lightning);
 		storm.closeSoundEffects = new[] { Clip("Thunder Close", 3) };
 		storm.farSoundEffects = new[] { Clip("Thunder Far", 4) };

@@ -106,7 +106,7 @@ public class LightningAndThunder : MonoBehaviour
     			while(length > 0.0f) {
     				length -= Time.deltaTime;
     				// Fluctuate light color of directional light between x0.3 to x1.3
-    				directionalLight.color = light.color * Random.Range(0.3f, 1.3f);
+    				directionalLight.color = savedLightColor * Random.Range(0.3f, 1.3f);
     				customGlowEffect.glowIntensity = glowIntensity.random;
     				mainCamera.backgroundColor = Color.Lerp(savedCameraBackgroundColor, skyTintColor, Random.value);
     				
@@ -130,6 +130,7 @@ public class LightningAndThunder : MonoBehaviour
     			if(isDoubleEvent) {
     				isDoubleEvent = false;
     				yield return new WaitForSeconds(doubleEventInterval.random);
+    				directionalLight.transform.rotation = transform.rotation;
     			} else
     				break; //no double event so continue...
     		}
