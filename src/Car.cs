@@ -524,7 +524,7 @@ public class Car : MonoBehaviour{
 			Vector3 rand;
 			float lv;
 			ParticleEmitter em = EnvironmentManager.Instance().rockParticleEffect;
-			for (i = 0; i < grass; i ++) {
+			for (i = 0; i < rockP; i ++) {
 				rand = Random.insideUnitSphere;
 				lv = rand.sqrMagnitude;
 				em.Emit(wheel.contactPoint + rand * 0.2f,
@@ -565,7 +565,7 @@ public class Car : MonoBehaviour{
 										  Color.white);
 			}
 			em = EnvironmentManager.Instance().grassParticleEffect;
-			for (i = 0; i < rockP; i ++) {
+			for (i = 0; i < grass; i ++) {
 				rand = Random.insideUnitSphere;
 				lv = rand.sqrMagnitude;
 				em.Emit(wheel.contactPoint + rand * 0.2f,
@@ -620,9 +620,11 @@ public class Car : MonoBehaviour{
 	public void OnCollisionEnter()
 	{
 		// Only a collision while mostly upside down starts the flip countdown; each such collision
-		// starts another coroutine.
-		if (myTransform.TransformDirection(Vector3.up).y < -0.25f)
-		    StartCoroutine(StartRespawnCountdown());
+		// starts it again.
+		if (myTransform.TransformDirection(Vector3.up).y < -0.25f) {
+		    StopCoroutine("StartRespawnCountdown");
+		    StartCoroutine("StartRespawnCountdown");
+		}
 	}
 	
 	public void ApplyDamage(int amount)

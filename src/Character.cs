@@ -198,6 +198,7 @@ public class Character : MonoBehaviour{
 						if (Random.value < 0.04f){
 							StartCoroutine(Hit( myTransform.InverseTransformDirection( vehicleKart - vehicleFront).x > 0f ));
 							foundTarget = true;
+							break;
 						}
 					}
 				}

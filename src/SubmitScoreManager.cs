@@ -125,9 +125,9 @@ public class SubmitScoreManager : MonoBehaviour
 		}
 	}
 	public void  Update (){		
-		if( !isScoreSubmitted ) {
-			// Return submits only until a score has been posted, so the same score is never sent
-			// twice by key.
+		if( on && !isScoreSubmitted ) {
+			// Return submits only while the window is on and until a score has been posted, so the
+			// same score is never sent twice by key.
 			if( Input.GetKeyDown("return") ) {
 				SubmitButtonPressed();
 			}

@@ -35,7 +35,8 @@ public class UVScroll : MonoBehaviour {
 	
 	// Reset material texture offset
 	public void OnDisable() {
-		material.mainTextureOffset = new Vector3(0.0f, 0.0f);
+		if (material)
+			material.mainTextureOffset = new Vector3(0.0f, 0.0f);
 	}
 	
 }
