@@ -58,7 +58,7 @@ public class CarAI : MonoBehaviour {
 			nextWaypoint = lastWaypoint.next;
 			nextRealWaypoint = nextWaypoint;
 			
-			waypointOffset = Random.Range(-1.0f * 1, 1.0f);
+			waypointOffset = Random.Range(-1.0f, 1.0f);
 		}
 	}
 	
@@ -83,7 +83,7 @@ public class CarAI : MonoBehaviour {
 			if (carPos > RaceManager.Instance().raceLength*0.9f)
 				car.cheating = 1.3f;
 			else if (playerPos < carPos)
-				car.cheating = Mathf.Lerp(car.cheating, Mathf.Lerp(1.3f, 3.0f, Mathf.InverseLerp(0, 200 * -1, playerPos - carPos)), Time.deltaTime);
+				car.cheating = Mathf.Lerp(car.cheating, Mathf.Lerp(1.3f, 3.0f, Mathf.InverseLerp(0, -200, playerPos - carPos)), Time.deltaTime);
 			else
 				car.cheating = Mathf.Lerp(car.cheating, Mathf.Lerp(1, 0.25f, Mathf.InverseLerp(0, 200, playerPos - carPos)), Time.deltaTime);
 			
@@ -222,7 +222,7 @@ public class CarAI : MonoBehaviour {
 				if (wp.startOfHelper)
 					gettingHelp = true;
 				
-				waypointOffset = Mathf.Clamp(waypointOffset + Random.Range(waypointDrift * -1, waypointDrift), -1.0f * 1, 1.0f);
+				waypointOffset = Mathf.Clamp(waypointOffset + Random.Range(waypointDrift * -1, waypointDrift), -1.0f, 1.0f);
 				lastWaypoint = wp;
 				nextWaypoint = wp.next;
 				

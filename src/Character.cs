@@ -165,7 +165,7 @@ public class Character : MonoBehaviour{
 			// Only one lean has weight at a time; easing is slower (4) while steering than when
 			// recentering (10).
 			leanRight.weight = Mathf.Lerp(leanRight.weight, steering > 0.0001f ? steering : 0f, Time.deltaTime*speed);
-			leanLeft.weight = Mathf.Lerp(leanLeft.weight, steering < 0.0001f*-1 ? Mathf.Abs(steering) : 0f, Time.deltaTime*speed);
+			leanLeft.weight = Mathf.Lerp(leanLeft.weight, steering < -0.0001f ? Mathf.Abs(steering) : 0f, Time.deltaTime*speed);
 		
 		// Add hair action when racing faster
 		float currentSpeed = car.rigidbody.velocity.magnitude;

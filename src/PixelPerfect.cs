@@ -14,7 +14,7 @@ public class PixelPerfect : MonoBehaviour {
 	/// <summary>
 	/// Starts at -1 so the first LateUpdate always applies a scale.
 	/// </summary>
-	private Vector2 currentSize = new Vector2(1.0f * -1, 1.0f * -1);
+	private Vector2 currentSize = new Vector2(-1.0f, -1.0f);
 
 
 	public void LateUpdate() {

@@ -41,7 +41,7 @@ public class RaceManager : MonoBehaviour
 	public GUITexture indicatorPrefab;
 	public Texture2D puccaIndicatorTexture, garuIndicatorTexture, abyoIndicatorTexture, tobeIndicatorTexture;
 	
-	public Rangef indicatorPositionRange = new Rangef(-1.0f * 135.0f, 120.0f);
+	public Rangef indicatorPositionRange = new Rangef(-135.0f, 120.0f);
 	
 	public GUIText timeText, bonusText;
 	

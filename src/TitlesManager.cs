@@ -639,12 +639,10 @@ public class TitlesManager : MonoBehaviour
 			GUI.Box(powerupsTextRect, "Collect special icons for added power-ups while racing!", "helptextcentered");
 			GUI.EndGroup();
 			if (createSpacedButton ("Back", 1f, howToButtonAnchor, howToButtonSize, howToButtonSpacing, true)) {
-				// 3-3 is page 0. The other pages use the same pattern: 3-1 is 2, 3-2 is 1, 3-0 is
-				// 3 and 3-(-1) is 4.
-				howToIndex = 3-3;
+				howToIndex = 0;
 			}
 			if (createSpacedButton ("Next", 2f, howToButtonAnchor, howToButtonSize, howToButtonSpacing, true)) {
-				howToIndex = 3-1;
+				howToIndex = 2;
 			}
 			break;
 		case 2:
@@ -652,20 +650,20 @@ public class TitlesManager : MonoBehaviour
 			HowToBlurb(attackKeysBoxPosition, attackKeysHeight, attackPictWidth, "Hit D or F keys to swing left or right.", attackKeys);
 			HowToBlurb(boostBoxPosition, boostBoxHeight, boostPictWidth, "Run over turbo pads for a speed burst.", boost);
 			if (createSpacedButton ("Back", 1f, howToButtonAnchor, howToButtonSize, howToButtonSpacing, true)) {
-				howToIndex = 3-2;
+				howToIndex = 1;
 			}
 			if (createSpacedButton ("Next", 2f, howToButtonAnchor, howToButtonSize, howToButtonSpacing, true)) {
-				howToIndex = 3-0;
+				howToIndex = 3;
 			}
 			break;
 		case 3:
 			HowToBlurb(spaceBarBoxPosition,spaceBarBoxHeight,spaceBarPictWidth,"Use the spacebar key to brake.  It can help you take sharp turns.",spaceBar);
 			HowToBlurb(rKeyBoxPosition,rKeyHeight,rKeyPictWidth,"Hold the R key to look behind you.",rKey);
 			if (createSpacedButton ("Back", 1f, howToButtonAnchor, howToButtonSize, howToButtonSpacing, true)) {
-				howToIndex = 3-1;
+				howToIndex = 2;
 			}
 			if (createSpacedButton ("Next", 2f, howToButtonAnchor, howToButtonSize, howToButtonSpacing, true)) {
-				howToIndex = 3-(-1);
+				howToIndex = 4;
 			}
 			break;
 		case 4:
@@ -673,7 +671,7 @@ public class TitlesManager : MonoBehaviour
 			HowToBlurb(damageBoxPosition,damageBoxHeight,damagePictWidth,"Watch your damage meter! If it runs down to zero you’ll be stunned for a short time.", damage);
 			HowToBlurb(smileyBoxPosition,smileyBoxHeight,smileyPictWidth,"The smiley people will help you get back on track if you lose your way.",smiley);
 			if (createSpacedButton ("Back", 1f, howToButtonAnchor, howToButtonSize, howToButtonSpacing, true)) {
-				howToIndex = 3-0;
+				howToIndex = 3;
 			}
 			// Drawn with the disabled style and its result ignored, this keeps the layout on the
 			// last page.
