@@ -67,7 +67,7 @@ public class Character : MonoBehaviour{
 	// Use this for initialization
 	public void Start () {
 		
-		float levelNum = 10f;
+		int leanLayer = 10;
 		
 		Transform characterTransform = transform.Find("Character");
 		
@@ -93,14 +93,14 @@ public class Character : MonoBehaviour{
 		leanRight.blendMode = AnimationBlendMode.Additive;
 		// Lean layers sit above sitting and punch layers and blend additively, so leaning adds to
 		// whatever pose plays below.
-		leanRight.layer = (int)levelNum;
+		leanRight.layer = leanLayer;
 		leanRight.weight = 0f;
 		leanRight.enabled = true;
 	   
 		leanLeft = ca["Lean Left"];
 		leanLeft.wrapMode = WrapMode.ClampForever;
 		leanLeft.blendMode = AnimationBlendMode.Additive;
-		leanLeft.layer = (int)levelNum;
+		leanLeft.layer = leanLayer;
 		leanLeft.weight = 0f;
 		leanLeft.enabled = true;
 		

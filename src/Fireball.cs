@@ -18,7 +18,7 @@ public class Fireball : MonoBehaviour {
 	/// One-shot launcher: fires a bullet from the parent car, then removes itself.
 	/// </summary>
 	public void Start () {
-		car = (transform.root.GetComponent<Car>() as Car);
+		car = transform.root.GetComponent<Car>();
 
 		crumb.Play();
 

@@ -329,7 +329,7 @@ public class RaceManager : MonoBehaviour
 				//Move indicator smoothly
 				Rect indicatorRect = c.indicator.pixelInset;
 				// Eases each frame toward the target x at a rate of 6 per second of deltaTime.
-				float computedX = indicatorRect.x = Mathf.Lerp(c.indicator.pixelInset.x, Mathf.Lerp(indicatorPositionRange.min, indicatorPositionRange.max, c.lapPosition / raceLength), Time.deltaTime * 6.0f);
+				indicatorRect.x = Mathf.Lerp(c.indicator.pixelInset.x, Mathf.Lerp(indicatorPositionRange.min, indicatorPositionRange.max, c.lapPosition / raceLength), Time.deltaTime * 6.0f);
 				c.indicator.pixelInset = indicatorRect;
 				
 				//Prevent z fighting
@@ -1081,7 +1081,7 @@ public class RaceManager : MonoBehaviour
 				
 				playerCar.gameObject.name = "Player - " + cData.characterPrefab.name;
 				
-				tempCar = (Car)playerCar;
+				tempCar = playerCar;
 				
 				chAdd = (Character)tempCar.GetComponent(typeof(Character));
 				chAdd.characterType = player;
@@ -1118,9 +1118,9 @@ public class RaceManager : MonoBehaviour
 			characterChild.gameObject.name = "Character";
 				
 			//Set car wagon material
-			((Renderer)((Component)tempCar.transform.Find("Body_Root")).GetComponent(typeof(Renderer))).material = cData.wagonMaterial;
+			((Renderer)tempCar.transform.Find("Body_Root").GetComponent(typeof(Renderer))).material = cData.wagonMaterial;
 			
-			((Renderer)((Component)tempCar.transform.Find("Body_Root/Front Wheel/Front_Wheel/Front_Wheel_Mesh")).GetComponent(typeof(Renderer))).material = cData.frontWheelMaterial;
+			((Renderer)tempCar.transform.Find("Body_Root/Front Wheel/Front_Wheel/Front_Wheel_Mesh").GetComponent(typeof(Renderer))).material = cData.frontWheelMaterial;
 			
 			carList.Add(tempCar);
 		}

@@ -22,7 +22,7 @@ public class Selector : MonoBehaviour
 		// Objects are matched to names by index; exactly the one at the selected index stays
 		// active.
 		for(int i = 0; i < gameObjects.Length; ++i)
-			gameObjects[(int) Boo.Lang.Runtime.RuntimeServices.NormalizeArrayIndex( gameObjects, i)].SetActiveRecursively(i == selected);
+			gameObjects[Boo.Lang.Runtime.RuntimeServices.NormalizeArrayIndex( gameObjects, i)].SetActiveRecursively(i == selected);
 
 		// Orbit
 		{

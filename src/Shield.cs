@@ -14,7 +14,7 @@ public class Shield : MonoBehaviour {
 	/// removes itself.
 	/// </summary>
 	public IEnumerator Start() {
-		car = (transform.root.GetComponent<Car>() as Car);
+		car = transform.root.GetComponent<Car>();
 
 		AudioSource source = AudioSourcex.PlayClipAtTransform (clip, car.transform, clipVolume, Random.Range(0.9f, 1.1f));
 		// Low rolloff keeps the shield sound audible far from the car.

@@ -120,8 +120,7 @@ public class SubmitScoreManager : MonoBehaviour
 			headerTextRect.height = headerTextRect.height * 2;
 			// Only letters and digits reach the server; a name of only symbols becomes an empty
 			// string and is still sent.
-			string tempName = CleanName(userName);
-			HighscoreManager.instance.SubmitScore(GameManager.ServerNameForSelectedRace(), tempName, GetScore());
+			HighscoreManager.instance.SubmitScore(GameManager.ServerNameForSelectedRace(), CleanName(userName), GetScore());
 		}
 	}
 	public void  Update (){		

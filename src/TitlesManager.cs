@@ -284,7 +284,7 @@ public class TitlesManager : MonoBehaviour
 		GUI.color = Color.Lerp(new Color(1f, 1f, 1f, 0f), Color.white, guiScale.magnitude);
 		// This is an 800x600 area centred on the screen in raw pixels. Screen.width / 2 is integer
 		// division, so odd sizes round down before the 400 and 300 offsets are subtracted.
-		GUI.BeginGroup (new Rect((float)(Screen.width / 2 - 400),(float)(Screen.height / 2 - 300),800,600));
+		GUI.BeginGroup (new Rect(Screen.width / 2 - 400,Screen.height / 2 - 300,800,600));
 		// All screens share one window ID and one windowRect, so only the screen named by
 		// currentWindow is drawn on any frame.
 		if (currentWindow == "titleWindow") {
@@ -377,7 +377,7 @@ public class TitlesManager : MonoBehaviour
 			string2 = string.Format("To earn a silver medal, win the race and earn {0} points or more.", trackSilverPoints.ToString("n0"));
 			string3 = string.Format("To earn a gold medal, win the race and earn {0} points or more.", trackGoldPoints.ToString("n0"));
 		}
-		GUI.BeginGroup(new Rect(110,howToWinBoxPosition,howToBoxWidth,howToWinHeight), string.Empty, "box");
+		GUI.BeginGroup(new Rect(howToBoxAnchor,howToWinBoxPosition,howToBoxWidth,howToWinHeight), string.Empty, "box");
 			GUI.Box (new Rect(box1Anchor.x,box1Anchor.y,howToBoxWidth-50,box1Height), string1, "helptextcentered");
 			GUI.Box (new Rect(box2Anchor.x,box2Anchor.y,howToBoxWidth-50,box2Height), string2, "helptextcentered");
 			GUI.Box (new Rect(box3Anchor.x,box3Anchor.y,howToBoxWidth-50,box3Height), string3, "helptextcentered");
@@ -886,14 +886,13 @@ public class TitlesManager : MonoBehaviour
 	/// screen, index 2 sits at 49 + (150 + 6) * 2 = 361.
 	/// </summary>
 	public bool createSpacedButton (string title, float index, Vector2 buttonAnchor, Vector2 buttonSize, float buttonSpacing, bool isActive) { 
-		const bool yes = true;
 		float x = buttonAnchor.x + (buttonSize.x + buttonSpacing)*index;
 		bool isPressed = false;
 		// When inactive, the button is still drawn in the disabled style so the row keeps its
 		// shape, but its click result is dropped and false is returned.
-		if (isActive == yes) {
+		if (isActive) {
 			isPressed = GUI.Button (new Rect(x, buttonAnchor.y, buttonSize.x, buttonSize.y), title);
-		} else if (isActive == false) {
+		} else {
 			GUI.Button (new Rect(x, buttonAnchor.y, buttonSize.x, buttonSize.y), title, "disabledbutton");
 		}
 		return isPressed;
@@ -905,12 +904,11 @@ public class TitlesManager : MonoBehaviour
 	/// box.
 	/// </summary>
 	public bool createSpacedButton (string title, float index, Vector2 buttonAnchor, Vector2 buttonSize, float buttonSpacing, float shift, bool isActive) { 
-		const bool yes = true;
 		float x = buttonAnchor.x + (buttonSize.x + buttonSpacing)*index;
 		bool isPressed = false;
-		if (isActive == yes) {
+		if (isActive) {
 			isPressed = GUI.Button (new Rect(x + shift, buttonAnchor.y, buttonSize.x, buttonSize.y), title);
-		} else if (isActive == false) {
+		} else {
 			GUI.Box (new Rect(x + shift, buttonAnchor.y, buttonSize.x, buttonSize.y), title, "disabledbutton");
 		}
 		return isPressed;
@@ -923,8 +921,7 @@ public class TitlesManager : MonoBehaviour
 	/// 358 - 49 - 20 = 289. Text and picture heights are the box height minus 28 and minus 20.
 	/// </summary>
 	public void HowToBlurb (float blurbPosition, float blurbHeight, float pictureWidth, string message, Texture picture) {
-		int howToBoxWidth = 358;
-		GUI.BeginGroup(new Rect(110,blurbPosition,howToBoxWidth,blurbHeight), string.Empty, "box");
+		GUI.BeginGroup(new Rect(howToBoxAnchor,blurbPosition,howToBoxWidth,blurbHeight), string.Empty, "box");
 		GUI.Box (new Rect(15,10,howToBoxWidth-pictureWidth-32,blurbHeight-28), message, "helptext");
 		GUI.Box (new Rect(howToBoxWidth - pictureWidth-20,8,pictureWidth,blurbHeight-20), picture, "helpgraphic");
 		GUI.EndGroup();
@@ -935,8 +932,7 @@ public class TitlesManager : MonoBehaviour
 	/// 30 in.
 	/// </summary>
 	public void HowToBlurb (float blurbPosition, float blurbHeight, string message) {
-		int howToBoxWidth = 358;
-		GUI.BeginGroup(new Rect(110,blurbPosition,howToBoxWidth,blurbHeight), string.Empty, "box");
+		GUI.BeginGroup(new Rect(howToBoxAnchor,blurbPosition,howToBoxWidth,blurbHeight), string.Empty, "box");
 		GUI.Box (new Rect(30,10,howToBoxWidth-28-40,blurbHeight-28), message, "helptextcentered");
 		GUI.EndGroup();
 	}
