@@ -86,7 +86,7 @@ public class Car : MonoBehaviour{
 	// the current steering angle
 	public float steeringAngle = 0.0f;
 	
-	private float reversePowerMod = 0.9f;
+	private float usedMaxMotorSpeed = 0.9f;
 	
 	// how much brake power to use.
 	private float brakePower = 2.0f;
@@ -244,19 +244,19 @@ public class Car : MonoBehaviour{
 
 		// Backing up with no forward throttle uses the lower reverse speed cap.
 		if (inverseVelocity.z < -0.1f && motorInput < 0.01f) {
-			reversePowerMod = maxMotorSpeedReverse;
+			usedMaxMotorSpeed = maxMotorSpeedReverse;
 		} else {
-			reversePowerMod= maxMotorSpeed;
+			usedMaxMotorSpeed= maxMotorSpeed;
 		}
 		
-		reversePowerMod /= cheating;
+		usedMaxMotorSpeed /= cheating;
 		
 		// we need torque and acceleration depending on the motor speed for a nicer car feel.
-		motorTorque = Mathf.Lerp(maxTorque, minTorque, motorSpeed/reversePowerMod) * Mathf.Abs(motorInput);
+		motorTorque = Mathf.Lerp(maxTorque, minTorque, motorSpeed/usedMaxMotorSpeed) * Mathf.Abs(motorInput);
 		// Floor of 1 keeps the drag division below from dividing by zero when motorInput is 0.
 		if (motorTorque < 1) motorTorque = 1;
 
-		motorAccel = Mathf.Lerp(maxAcceleration, 0, Mathf.Abs(motorSpeed)/reversePowerMod);
+		motorAccel = Mathf.Lerp(maxAcceleration, 0, Mathf.Abs(motorSpeed)/usedMaxMotorSpeed);
 		
 		steeringAngle = Mathf.Lerp(maxSteeringAngle, minSteeringAngle, myRigidbody.velocity.magnitude/highSpeed);
 		
@@ -477,22 +477,22 @@ public class Car : MonoBehaviour{
 		
 		foreach (Wheel wheel in wheels){
 
-			float rock = 0.01f;
-			float slippy = 0.1f;
+			float dragConstant = 0.01f;
+			float uphillDragConstant = 0.1f;
 			if (splatMix.r > 0.5f) {
-				rock = 0.4f; // grass
-				slippy = 0.8f;
+				dragConstant = 0.4f; // grass
+				uphillDragConstant = 0.8f;
 			} else if (splatMix.g > 0.5f) { // dirt
 			} else if (splatMix.b > 0.5f) { // snow
-				rock = 1.1f;
-				slippy = 2.2f;
+				dragConstant = 1.1f;
+				uphillDragConstant = 2.2f;
 			} else { // pavement
-				rock = 0.9f;
-				slippy = 1.5f;
+				dragConstant = 0.9f;
+				uphillDragConstant = 1.5f;
 			}
 			
-			wheel.tangentalDragConstant = rock;
-			wheel.tangentalUphillDragConstant = slippy;
+			wheel.tangentalDragConstant = dragConstant;
+			wheel.tangentalUphillDragConstant = uphillDragConstant;
 		
 			int grass = 0;
 			int dirt = 0;

@@ -190,13 +190,13 @@ public class Character : MonoBehaviour{
 			else{ // AI opponents can hit back!
 				bool foundTarget = false;
 				foreach (Car a in RaceManager.Instance().cars){
-					Vector3 vehicleFront = myTransform.position;
-					Vector3 vehicleKart = a.transform.position;
-					if (myTransform != a.transform && Vector3.Distance(vehicleFront, vehicleKart) < hitRange){
+					Vector3 myPosition = myTransform.position;
+					Vector3 otherPosition = a.transform.position;
+					if (myTransform != a.transform && Vector3.Distance(myPosition, otherPosition) < hitRange){
 						// Each frame, each kart within range has a 4% chance of being punched, on
 						// the side it is on.
 						if (Random.value < 0.04f){
-							StartCoroutine(Hit( myTransform.InverseTransformDirection( vehicleKart - vehicleFront).x > 0f ));
+							StartCoroutine(Hit( myTransform.InverseTransformDirection( otherPosition - myPosition).x > 0f ));
 							foundTarget = true;
 							break;
 						}
@@ -238,24 +238,24 @@ public class Character : MonoBehaviour{
 		yield return new WaitForSeconds(hitImpactNormalizedTime * (ca[hitAnim].length/ca[hitAnim].speed));
 		
 		// Check kart targets!
-		Vector3 vehicleKart;
+		Vector3 otherPosition;
 		foreach (Car otherCar in RaceManager.Instance().cars){
-			Vector3 vehicleFront = myTransform.position;
-			vehicleKart = otherCar.transform.position;
-			if (myTransform != otherCar.transform && Vector3.Distance(vehicleFront, vehicleKart) < hitRange){	
+			Vector3 myPosition = myTransform.position;
+			otherPosition = otherCar.transform.position;
+			if (myTransform != otherCar.transform && Vector3.Distance(myPosition, otherPosition) < hitRange){	
 				// If it's a front or back hit vs. hitting an enemy...
 				// Roundabout way of needing to flip left and right vars
-				if ( (myTransform.InverseTransformDirection( vehicleKart - vehicleFront).x > 0f) 
+				if ( (myTransform.InverseTransformDirection( otherPosition - myPosition).x > 0f) 
 							== hitRight){
-					otherCar.rigidbody.AddExplosionForce(9f, vehicleFront, hitRange*2f, 2f, ForceMode.VelocityChange);
+					otherCar.rigidbody.AddExplosionForce(9f, myPosition, hitRange*2f, 2f, ForceMode.VelocityChange);
 
 					AudioSourcex.PlayClipAtTransform(thwackCrumb.clip, myTransform, thwackCrumb.volume, Random.Range(0.8f, 1.2f));
 					
 					// Stun strength falls from 1 at contact to 0 at hitRange.
-					otherCar.gameObject.SendMessage("OnStunned", 1f - Vector3.Distance(vehicleFront, vehicleKart) / hitRange);
+					otherCar.gameObject.SendMessage("OnStunned", 1f - Vector3.Distance(myPosition, otherPosition) / hitRange);
 					
 					// Spawn a puff where we hit
-					Rigidbody burstObj = (Rigidbody)Instantiate(punchBurst, Vector3.Lerp(weapon.position, vehicleKart, 0.1f), Quaternion.identity);
+					Rigidbody burstObj = (Rigidbody)Instantiate(punchBurst, Vector3.Lerp(weapon.position, otherPosition, 0.1f), Quaternion.identity);
 					// The puff inherits the attacker's velocity so it keeps pace with the kart.
 					burstObj.velocity = rigidbody.velocity;
 				}

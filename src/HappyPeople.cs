@@ -96,7 +96,7 @@ public class HappyPeople : MonoBehaviour {
 		// smoothed.
 		car.rigidbody.isKinematic = true;
 		car.rigidbody.interpolation = RigidbodyInterpolation.None;
-		Vector3 temp = car.transform.position;
+		Vector3 startPosition = car.transform.position;
 		Quaternion start = car.transform.rotation;
 		timer = 0;
 		
@@ -116,7 +116,7 @@ public class HappyPeople : MonoBehaviour {
 				particles[i].energy = (i%2 != 0)?15:5;
 			}
 			myParticleEmitter.particles = particles;
-			car.transform.position = Vector3x.Hermite(temp, carRespawnPosition, timer/respawnLength);
+			car.transform.position = Vector3x.Hermite(startPosition, carRespawnPosition, timer/respawnLength);
 			Vector3 carPosition = car.transform.position;
 			// Lifts the car over the terrain with a bounce of up to 4.5 while it is carried.
 			carPosition.y = Mathf.Max(carPosition.y, terrain.SampleHeight(carPosition)+Mathfx.DragBounce(0, 4.5f, timer/respawnLength));

@@ -857,12 +857,12 @@ public class RaceManager : MonoBehaviour
 		// the start.
 		if(!endWaypoint)
 		{
-			var currentWaypoint = startWaypoint;
+			var lastWaypoint = startWaypoint;
 			
-			while(currentWaypoint.next != null)
-				currentWaypoint = currentWaypoint.next;
+			while(lastWaypoint.next != null)
+				lastWaypoint = lastWaypoint.next;
 			
-			endWaypoint = currentWaypoint;
+			endWaypoint = lastWaypoint;
 		}
 		
 		if(inGame)
@@ -879,31 +879,31 @@ public class RaceManager : MonoBehaviour
 		startWaypoint.totalDistance = raceLength;
 		raceLength += distanceBetweenWaypoints;
 		
-		Waypoint currentWaypoint2 = startWaypoint.next;
-		Waypoint previousWaypoint2 = startWaypoint;
+		Waypoint currentWaypoint = startWaypoint.next;
+		Waypoint previousWaypoint = startWaypoint;
 		
-		if(currentWaypoint2.next == null)
-			Debug.LogError("Waypoint loop broken at linked waypoint.", currentWaypoint2.gameObject);
+		if(currentWaypoint.next == null)
+			Debug.LogError("Waypoint loop broken at linked waypoint.", currentWaypoint.gameObject);
 		
 		int safetyCap = 0;
 		
 		// The 10000 step cap stops a next chain that loops without reaching endWaypoint.
-		while(currentWaypoint2 != endWaypoint && safetyCap < 10000)
+		while(currentWaypoint != endWaypoint && safetyCap < 10000)
 		{
-			currentWaypoint2.previous = previousWaypoint2;
+			currentWaypoint.previous = previousWaypoint;
 			
-			if(currentWaypoint2.next == null)
-				Debug.LogError("Waypoint loop broken at linked waypoint.", currentWaypoint2.gameObject);
+			if(currentWaypoint.next == null)
+				Debug.LogError("Waypoint loop broken at linked waypoint.", currentWaypoint.gameObject);
 			
-			waypointList.Add(currentWaypoint2);
+			waypointList.Add(currentWaypoint);
 
-			distanceBetweenWaypoints = Vector3.Distance(currentWaypoint2.transform.position, currentWaypoint2.next.transform.position);
-			currentWaypoint2.distanceToNext = distanceBetweenWaypoints;
-			currentWaypoint2.totalDistance = raceLength;
+			distanceBetweenWaypoints = Vector3.Distance(currentWaypoint.transform.position, currentWaypoint.next.transform.position);
+			currentWaypoint.distanceToNext = distanceBetweenWaypoints;
+			currentWaypoint.totalDistance = raceLength;
 			raceLength += distanceBetweenWaypoints;
 			
-			previousWaypoint2 = currentWaypoint2;
-			currentWaypoint2 = currentWaypoint2.next;
+			previousWaypoint = currentWaypoint;
+			currentWaypoint = currentWaypoint.next;
 			
 			safetyCap += 1;
 		}

@@ -172,9 +172,9 @@ public class TitlesManager : MonoBehaviour
 	private int trackGoalTime;
 	private int trackSilverPoints;
 	private int trackGoldPoints;
-	private string string1;
-	private string string2;
-	private string string3;
+	private string bronzeText;
+	private string silverText;
+	private string goldText;
 	
 	//sound toggle
 	public bool isMuteChecked = false;
@@ -276,8 +276,8 @@ public class TitlesManager : MonoBehaviour
 		// IMGUI is laid out for a 560x380 canvas and scaled to the real screen. For example, a
 		// 1120x760 screen gives a factor of (2, 2, 1), so every hard-coded Rect below keeps its
 		// proportions.
-		Vector3 guiMatrix = new Vector3(Screen.width / 560f, Screen.height / 380f, 1f);
-		GUI.matrix = Matrix4x4x.ScaleAtOrigin(Vector3.zero, guiMatrix);
+		Vector3 uiScale = new Vector3(Screen.width / 560f, Screen.height / 380f, 1f);
+		GUI.matrix = Matrix4x4x.ScaleAtOrigin(Vector3.zero, uiScale);
 		// The fade alpha comes from the length of guiScale, and Color.Lerp clamps t to 0..1. At
 		// full scale the length is about 1.73, so the result is fully opaque. At 0.01 scale it is
 		// about 0.017, so the panel is nearly invisible.
@@ -369,18 +369,18 @@ public class TitlesManager : MonoBehaviour
 		if (trackGoalTime != 0) {	
 			// The texts are rebuilt on every GUI call from the values that were stored when a
 			// course button was pressed.
-			string1 = string.Format("Complete the race in less than {0} to unlock the championship and earn a bronze medal.", Utility.GetTimeString(trackGoalTime));
-			string2 = string.Format("To earn a silver medal, complete the race in less than {0} and earn {1} points.", Utility.GetTimeString(trackGoalTime), trackSilverPoints.ToString("n0"));
-			string3 = string.Format("To earn a gold medal, complete the race in less than {0} and earn {1} points.", Utility.GetTimeString(trackGoalTime), trackGoldPoints.ToString("n0"));
+			bronzeText = string.Format("Complete the race in less than {0} to unlock the championship and earn a bronze medal.", Utility.GetTimeString(trackGoalTime));
+			silverText = string.Format("To earn a silver medal, complete the race in less than {0} and earn {1} points.", Utility.GetTimeString(trackGoalTime), trackSilverPoints.ToString("n0"));
+			goldText = string.Format("To earn a gold medal, complete the race in less than {0} and earn {1} points.", Utility.GetTimeString(trackGoalTime), trackGoldPoints.ToString("n0"));
 		} else {
-			string1 = "Win the race to unlock the next course and earn a bronze medal.";
-			string2 = string.Format("To earn a silver medal, win the race and earn {0} points or more.", trackSilverPoints.ToString("n0"));
-			string3 = string.Format("To earn a gold medal, win the race and earn {0} points or more.", trackGoldPoints.ToString("n0"));
+			bronzeText = "Win the race to unlock the next course and earn a bronze medal.";
+			silverText = string.Format("To earn a silver medal, win the race and earn {0} points or more.", trackSilverPoints.ToString("n0"));
+			goldText = string.Format("To earn a gold medal, win the race and earn {0} points or more.", trackGoldPoints.ToString("n0"));
 		}
 		GUI.BeginGroup(new Rect(howToBoxAnchor,howToWinBoxPosition,howToBoxWidth,howToWinHeight), string.Empty, "box");
-			GUI.Box (new Rect(box1Anchor.x,box1Anchor.y,howToBoxWidth-50,box1Height), string1, "helptextcentered");
-			GUI.Box (new Rect(box2Anchor.x,box2Anchor.y,howToBoxWidth-50,box2Height), string2, "helptextcentered");
-			GUI.Box (new Rect(box3Anchor.x,box3Anchor.y,howToBoxWidth-50,box3Height), string3, "helptextcentered");
+			GUI.Box (new Rect(box1Anchor.x,box1Anchor.y,howToBoxWidth-50,box1Height), bronzeText, "helptextcentered");
+			GUI.Box (new Rect(box2Anchor.x,box2Anchor.y,howToBoxWidth-50,box2Height), silverText, "helptextcentered");
+			GUI.Box (new Rect(box3Anchor.x,box3Anchor.y,howToBoxWidth-50,box3Height), goldText, "helptextcentered");
 		GUI.EndGroup();
 	}
 	

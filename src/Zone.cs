@@ -12,7 +12,7 @@ public class Zone : MonoBehaviour {
 		myTransform = transform;
 		
 		var allZoneites = (Zoneite[])FindObjectsOfType(typeof(Zoneite));
-		var unlocalizedZoneites = new System.Collections.ArrayList();
+		var zoneitesInZone = new System.Collections.ArrayList();
 		
 		//Filter Zoneites outside of Zone
 		var scale = myTransform.localScale;
@@ -27,7 +27,7 @@ public class Zone : MonoBehaviour {
 			// compared to the scaled bounds.
 			localized = myTransform.InverseTransformDirection(allZoneites[i].transform.position - position);
 			if (bounds.Contains(localized))
-				unlocalizedZoneites.Add(allZoneites[i]);
+				zoneitesInZone.Add(allZoneites[i]);
 		}
 		
 		// ParticleZoneite and RendererZoneite are searched separately, so an object may be added
@@ -36,17 +36,17 @@ public class Zone : MonoBehaviour {
 		for (var i = 0; i < allZoneites.Length; i++) {
 			localized = myTransform.InverseTransformDirection(allZoneites[i].transform.position - position);
 			if (bounds.Contains(localized))
-				unlocalizedZoneites.Add(allZoneites[i]);
+				zoneitesInZone.Add(allZoneites[i]);
 		}
 		
 		allZoneites = (Zoneite[])FindObjectsOfType(typeof(RendererZoneite));
 		for (var i = 0; i < allZoneites.Length; i++) {
 			localized = myTransform.InverseTransformDirection(allZoneites[i].transform.position - position);
 			if (bounds.Contains(localized))
-				unlocalizedZoneites.Add(allZoneites[i]);
+				zoneitesInZone.Add(allZoneites[i]);
 		}
 		
-		zoneites = (Zoneite[])unlocalizedZoneites.ToArray(typeof(Zoneite));
+		zoneites = (Zoneite[])zoneitesInZone.ToArray(typeof(Zoneite));
 	}
 	
 	public void Activate() {

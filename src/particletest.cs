@@ -13,15 +13,15 @@ public class ParticleTest : MonoBehaviour
     void LateUpdate ()
     {
         // Replaces the particles every frame with one white particle at the origin.
-        var aux = new Particle[1];
-        for (int i = 0; i < aux.Length; i++) {
-            aux[i].position = Vector3.zero;
+        var particles = new Particle[1];
+        for (int i = 0; i < particles.Length; i++) {
+            particles[i].position = Vector3.zero;
             // Energy goes from 0 up to 1 every 10 seconds, then starts over.
-            aux[i].energy = Mathf.Repeat(Time.time * 0.1f, 1.0f);
-            aux[i].size = 1.0f;
-            aux[i].color = Color.white;
+            particles[i].energy = Mathf.Repeat(Time.time * 0.1f, 1.0f);
+            particles[i].size = 1.0f;
+            particles[i].color = Color.white;
         }
-        particleEmitter.particles = aux;
+        particleEmitter.particles = particles;
     }
 
     public void Main () {}

@@ -7,7 +7,7 @@ namespace CompilerGenerated
 	{
 		protected ___callable0 callable;
 		public WindowFunctionAdapter (___callable0 from) => callable = from;
-		public void Invoke (int capacity) => callable ();
+		public void Invoke (int windowID) => callable ();
     	/// <summary>
     	/// Wraps a parameterless callable as a window function; the window id passed in is ignored.
     	/// </summary>
