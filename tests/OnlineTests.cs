@@ -10,7 +10,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// The online jobs: the score dialog and Scores window against the score server stand-in, the
+// The online parts: the score dialog and Scores window against the score server stand-in, the
 // localization host, and the web player's cookie save.
 public class OnlineTests : WorldTest
 {

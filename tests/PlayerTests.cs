@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The menu jobs, through the scenes the player builds.
+// Start-up, menus, saved game, music and workshop, through the scenes the player builds.
 public class PlayerTests : WorldTest
 {
 	[Fact]

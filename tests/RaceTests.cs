@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The race jobs, through the scenes the player builds.
+// Races and their parts, through the scenes the player builds.
 public class RaceTests : WorldTest
 {
 	RaceManager race => RaceManager.Instance();
