@@ -39,11 +39,7 @@ public class Jukebox : MonoBehaviour {
 
 
 	public void Play(string name, bool loop) {
-		if(playLock) {
-			StopCoroutine(playing);
-		}
-		playing = PlayHelper(name, loop, 0.5f);
-		StartCoroutine(playing);
+		Play(name, loop, 0.5f);
 	}
 
 
