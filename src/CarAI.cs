@@ -242,7 +242,7 @@ public class CarAI : MonoBehaviour {
 		if (wp) return;
 		
 		//if it's not a waypoint, try something else
-		if (other.GetComponent(typeof(KillZone)) as KillZone) {
+		if (other.GetComponent(typeof(KillZone))) {
 			//drop dead
 			StartCoroutine (Respawn());
 		}
